@@ -1,0 +1,20 @@
+using System;
+using System.Windows.Forms;
+
+namespace kUpload
+{
+	static class Program
+	{
+		/// <summary>
+		/// The main entry point for the application.
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+			Application.EnableVisualStyles();
+			// Must run before any form is created; after that the call throws.
+			Application.SetCompatibleTextRenderingDefault(false);
+			Application.Run(new kUploadMain());
+		}
+	}
+}
