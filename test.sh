@@ -1,0 +1,6 @@
+#!/usr/bin/env bash
+# Builds the whole suite and runs every test under Mono on a virtual display.
+set -e
+cd "$(dirname "$0")"
+dotnet build Suite.sln
+MONO_IOMAP=all xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Debug/net48/Tests.dll

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using KMain.KControls;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Drives the programs' windows as a user would: answers modal dialogs as they open, clicks
+    /// buttons and menu items, and pumps the message loop while waiting.
+    /// </summary>
+    public static class Ui
+    {
+        static readonly Queue<KeyValuePair<Type, Action<Form>>> expected = new Queue<KeyValuePair<Type, Action<Form>>>();
+        static readonly Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
+        /// <summary>The title and texts of every modal dialog shown since Start.</summary>
+        public static readonly List<string> Shown = new List<string>();
+        static System.Windows.Forms.Timer timer;
+
+        /// <summary>Called first by every test that shows a window.</summary>
+        public static void Start()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            expected.Clear();
+            seen.Clear();
+            Shown.Clear();
+            if (timer != null)
+                timer.Dispose();
+            timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += Tick;
+            timer.Start();
+        }
+
+        /// <summary>Acts on the next modal dialog of type T once it shows.</summary>
+        public static void Expect<T>(Action<T> act) where T : Form
+        {
+            expected.Enqueue(new KeyValuePair<Type, Action<Form>>(typeof(T), f => act((T)f)));
+        }
+
+        /// <summary>Presses the button with this caption on the next modal dialog of type T.</summary>
+        public static void Answer<T>(string caption) where T : Form
+        {
+            Expect<T>(f => Press(f, caption));
+        }
+
+        public static bool Pending { get { return expected.Count > 0; } }
+
+        static void Tick(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!form.Visible || !form.Modal)
+                    continue;
+                if (seen.ContainsKey(form))
+                {
+                    // A dialog nobody answers is closed after a while, so a failing test ends.
+                    if (DateTime.Now - seen[form] > TimeSpan.FromSeconds(15))
+                        form.DialogResult = DialogResult.Cancel;
+                    continue;
+                }
+                seen[form] = DateTime.Now;
+                Shown.Add(form.Text + ": " + string.Join(" ", All<Control>(form).Select(c => c is KButton ? ((KButton)c).ButtonText : c.Text)));
+                if (expected.Count > 0 && expected.Peek().Key.IsInstanceOfType(form))
+                    expected.Dequeue().Value(form);
+            }
+        }
+
+        public static IEnumerable<T> All<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T)
+                    yield return (T)c;
+                foreach (T inner in All<T>(c))
+                    yield return inner;
+            }
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>A click as the mouse gives it: the control's own OnClick.</summary>
+        public static void Click(Control control)
+        {
+            control.GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        public static void Press(Control parent, string caption)
+        {
+            Click(All<KButton>(parent).First(b => b.ButtonText == caption));
+        }
+
+        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        /// <summary>Reads a private field of a form, such as a designer's control.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+    }
+}
