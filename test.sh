@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
-# Builds the whole suite and runs every test under Mono on a virtual display.
+# Builds the whole suite and runs every test under Mono on a virtual display. The modem-line
+# library (stubs/modemlines.c) lets the serial tests open a pty as a serial port.
 set -e
 cd "$(dirname "$0")"
 dotnet build Suite.sln
-MONO_IOMAP=all xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Debug/net48/Tests.dll
+LD_PRELOAD=$PWD/stubs/KDevice/bin/Debug/net48/modemlines.so MONO_IOMAP=all xvfb-run -a \
+    mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Debug/net48/Tests.dll "$@"

@@ -6,13 +6,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class KMainTests
+    public class KMainTests : UiTest
     {
-        public KMainTests()
-        {
-            Ui.Start();
-        }
-
         [Fact]
         public void UserEditSetsTextWasChangedAndCodeClearsIt()
         {

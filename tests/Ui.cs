@@ -15,6 +15,20 @@ namespace Tests
     /// Drives the programs' windows as a user would: answers modal dialogs as they open, clicks
     /// buttons and menu items, and pumps the message loop while waiting.
     /// </summary>
+    /// <summary>A test that shows windows: Ui starts with it and is checked when it ends.</summary>
+    public abstract class UiTest : IDisposable
+    {
+        protected UiTest()
+        {
+            Ui.Start();
+        }
+
+        public virtual void Dispose()
+        {
+            Ui.Finish();
+        }
+    }
+
     public static class Ui
     {
         static readonly Queue<KeyValuePair<Type, Action<Form>>> expected = new Queue<KeyValuePair<Type, Action<Form>>>();
@@ -23,10 +37,13 @@ namespace Tests
         public static readonly List<string> Shown = new List<string>();
         static System.Windows.Forms.Timer timer;
 
+        /// <summary>The first exception that an action on a dialog threw.</summary>
+        public static Exception Failure;
+
         /// <summary>Called first by every test that shows a window.</summary>
         public static void Start()
         {
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Failure = null;
             expected.Clear();
             seen.Clear();
             Shown.Clear();
@@ -50,7 +67,16 @@ namespace Tests
             Expect<T>(f => Press(f, caption));
         }
 
-        public static bool Pending { get { return expected.Count > 0; } }
+        /// <summary>Called last: fails the test with what went wrong in a dialog, or a dialog that never showed.</summary>
+        public static void Finish()
+        {
+            timer.Dispose();
+            timer = null;
+            if (Failure != null)
+                throw new Exception("An action on a dialog failed", Failure);
+            if (expected.Count > 0)
+                throw new Exception("A dialog that was expected never showed: " + expected.Peek().Key.Name);
+        }
 
         static void Tick(object sender, EventArgs e)
         {
@@ -68,7 +94,28 @@ namespace Tests
                 seen[form] = DateTime.Now;
                 Shown.Add(form.Text + ": " + string.Join(" ", All<Control>(form).Select(c => c is KButton ? ((KButton)c).ButtonText : c.Text)));
                 if (expected.Count > 0 && expected.Peek().Key.IsInstanceOfType(form))
-                    expected.Dequeue().Value(form);
+                {
+                    // Run from the dialog's own message loop, not inside this tick, so that the
+                    // timer goes on answering the dialogs that the action opens in turn.
+                    Action<Form> act = expected.Dequeue().Value;
+                    Form dialog = form;
+                    dialog.BeginInvoke((MethodInvoker)delegate { Act(act, dialog); });
+                }
+            }
+        }
+
+        static void Act(Action<Form> act, Form dialog)
+        {
+            try
+            {
+                act(dialog);
+            }
+            catch (Exception error)
+            {
+                // The test fails with it when it ends, and the dialog closes.
+                if (Failure == null)
+                    Failure = error is TargetInvocationException ? error.InnerException : error;
+                dialog.DialogResult = DialogResult.Cancel;
             }
         }
 

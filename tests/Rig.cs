@@ -1,0 +1,72 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using KComm.Dialogs;
+using KDevice;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>A stand-in unit on a free port, and on a pty pair when asked.</summary>
+    public class Rig : IDisposable
+    {
+        public readonly Unit Unit = new Unit();
+        public int Port;
+        /// <summary>The program's end of the pty pair.</summary>
+        public string SerialPath;
+        private Process socat;
+
+        public Rig(string model = "VS-88", Action<Unit> setup = null, bool serial = false)
+        {
+            // The connections made in the test post their events here, to the UI thread's
+            // loop, rather than to xunit's context, which would wait for them at the end.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Unit.Model = model;
+            if (setup != null)
+                setup(Unit);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string unitEnd = null;
+            if (serial)
+            {
+                unitEnd = "/tmp/kdevice-" + Port;
+                SerialPath = "/tmp/kclient-" + Port;
+                socat = Process.Start("socat", "pty,raw,echo=0,link=" + unitEnd + " pty,raw,echo=0,link=" + SerialPath);
+                for (int i = 0; i < 100 && !(File.Exists(unitEnd) && File.Exists(SerialPath)); i++)
+                    Thread.Sleep(50);
+            }
+            Unit.Start(Port, unitEnd);
+        }
+
+        /// <summary>Types the address and port into the dialog, as the user does, and connects.</summary>
+        public void TypeAddressAndConnect(ConnectionDlg d)
+        {
+            Ui.Click(d.rbnEthernet);
+            d.tb_udpAddress.EditText = "127.0.0.1";
+            d.tb_udpPort.EditText = Port.ToString();
+            Ui.Press(d, "Connect");
+        }
+
+        /// <summary>Shows a connection dialog and connects it by UDP.</summary>
+        public ConnectionDlg ConnectDialog()
+        {
+            ConnectionDlg dlg = new ConnectionDlg();
+            Ui.Expect<ConnectionDlg>(TypeAddressAndConnect);
+            Assert.Equal(DialogResult.OK, dlg.ShowDialog());
+            return dlg;
+        }
+
+        public void Dispose()
+        {
+            Unit.Stop();
+            if (socat != null)
+                socat.Kill();
+        }
+    }
+}
