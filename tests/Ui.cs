@@ -31,11 +31,15 @@ namespace Tests
 
     public static class Ui
     {
-        static readonly Queue<KeyValuePair<Type, Action<Form>>> expected = new Queue<KeyValuePair<Type, Action<Form>>>();
+        static readonly List<KeyValuePair<Func<Form, bool>, Action<Form>>> expected = new List<KeyValuePair<Func<Form, bool>, Action<Form>>>();
         static readonly Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
         /// <summary>The title and texts of every modal dialog shown since Start.</summary>
         public static readonly List<string> Shown = new List<string>();
         static System.Windows.Forms.Timer timer;
+        static int acting;
+
+        /// <summary>True while an expected dialog has not shown or its action has not ended.</summary>
+        public static bool Pending { get { return expected.Count > 0 || acting > 0; } }
 
         /// <summary>The first exception that an action on a dialog threw.</summary>
         public static Exception Failure;
@@ -45,6 +49,7 @@ namespace Tests
         {
             Failure = null;
             expected.Clear();
+            acting = 0;
             seen.Clear();
             Shown.Clear();
             if (timer != null)
@@ -58,7 +63,7 @@ namespace Tests
         /// <summary>Acts on the next modal dialog of type T once it shows.</summary>
         public static void Expect<T>(Action<T> act) where T : Form
         {
-            expected.Enqueue(new KeyValuePair<Type, Action<Form>>(typeof(T), f => act((T)f)));
+            expected.Add(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f is T, f => act((T)f)));
         }
 
         /// <summary>Presses the button with this caption on the next modal dialog of type T.</summary>
@@ -75,11 +80,14 @@ namespace Tests
             if (Failure != null)
                 throw new Exception("An action on a dialog failed", Failure);
             if (expected.Count > 0)
-                throw new Exception("A dialog that was expected never showed: " + expected.Peek().Key.Name);
+                throw new Exception("A dialog that was expected never showed; dialogs shown: " + string.Join(" / ", Shown));
         }
 
         static void Tick(object sender, EventArgs e)
         {
+            // A dialog that is shown again, such as a file dialog, counts as new.
+            foreach (Form hidden in seen.Keys.Where(f => !f.Visible).ToList())
+                seen.Remove(hidden);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!form.Visible || !form.Modal)
@@ -93,12 +101,16 @@ namespace Tests
                 }
                 seen[form] = DateTime.Now;
                 Shown.Add(form.Text + ": " + string.Join(" ", All<Control>(form).Select(c => c is KButton ? ((KButton)c).ButtonText : c.Text)));
-                if (expected.Count > 0 && expected.Peek().Key.IsInstanceOfType(form))
+                // The first expectation that fits the dialog takes it.
+                int match = expected.FindIndex(entry => entry.Key(form));
+                if (match >= 0)
                 {
                     // Run from the dialog's own message loop, not inside this tick, so that the
                     // timer goes on answering the dialogs that the action opens in turn.
-                    Action<Form> act = expected.Dequeue().Value;
+                    Action<Form> act = expected[match].Value;
+                    expected.RemoveAt(match);
                     Form dialog = form;
+                    acting++;
                     dialog.BeginInvoke((MethodInvoker)delegate { Act(act, dialog); });
                 }
             }
@@ -109,12 +121,14 @@ namespace Tests
             try
             {
                 act(dialog);
+                acting--;
             }
             catch (Exception error)
             {
                 // The test fails with it when it ends, and the dialog closes.
                 if (Failure == null)
                     Failure = error is TargetInvocationException ? error.InnerException : error;
+                acting--;
                 dialog.DialogResult = DialogResult.Cancel;
             }
         }
@@ -145,6 +159,22 @@ namespace Tests
         public static void Press(Control parent, string caption)
         {
             Click(All<KButton>(parent).First(b => b.ButtonText == caption));
+        }
+
+        /// <summary>Types into an edit box as the user does, so that it counts as an edit.</summary>
+        public static void Type(KEdit edit, string text)
+        {
+            All<TextBox>(edit).First().Text = text;
+        }
+
+        /// <summary>Picks the file in the next file dialog: its name typed in, then Open.</summary>
+        public static void ChooseFile(string path)
+        {
+            expected.Add(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f.GetType().Name == "DialogForm", f =>
+            {
+                All<ComboBox>(f).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                All<Button>(f).First(b => b.Text == "Open").PerformClick();
+            }));
         }
 
         /// <summary>Runs the message loop until the condition holds or the time is up.</summary>

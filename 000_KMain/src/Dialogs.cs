@@ -106,8 +106,10 @@ namespace KMain
     {
         public About()
         {
-            DialogLayout.Build(this, "About", KStyle.K_PORGRAM_NAME + "\r\nVersion " + KStyle.K_PORGRAM_VERSION
-                + "\r\nRelease date " + KStyle.K_PORGRAM_RELEASE_DATE, "OK", DialogResult.OK);
+            string text = KStyle.K_PORGRAM_NAME + "\r\nVersion " + KStyle.K_PORGRAM_VERSION;
+            if (KStyle.K_PORGRAM_RELEASE_DATE != "")
+                text += "\r\nRelease date " + KStyle.K_PORGRAM_RELEASE_DATE;
+            DialogLayout.Build(this, "About", text, "OK", DialogResult.OK);
         }
     }
 

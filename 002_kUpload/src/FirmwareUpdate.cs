@@ -34,7 +34,7 @@ namespace kUpload
     /// </summary>
     void kUpdateControl1_statusChanged(object sender, kUpdateControl.EVENT_STATUS status)
     {
-      if (status == kUpdateControl.EVENT_STATUS.UPLOAD_COMPLETE)
+      if (status == kUpdateControl.EVENT_STATUS.UPLOAD_OK)
       {
         DialogResult = System.Windows.Forms.DialogResult.OK;
       }

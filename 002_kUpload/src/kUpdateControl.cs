@@ -363,10 +363,11 @@ namespace kUpload
                 {
                     errorOcurred = true;
                        
-                    // A reply that also contains "09" moves on to the next file, but errorOcurred
-                    // stays set.
+                    // A reply that also contains "09" (the unit already holds this CRC) is no
+                    // failure: errorOcurred is cleared and the upload moves on to the next file.
                     if (ans.Contains("09"))
                     {
+                        errorOcurred = false;
                         errorMessage = "Same CRC";
                         Console.WriteLine("SAME CRC");
                         sendNextFile();

@@ -321,7 +321,7 @@ namespace kUpload
                 waitDlg.ShowDialog();
                 kUpdateControl1.initControl(true);
             }
-            else if (status == kUpdateControl.EVENT_STATUS.UPLOAD_RESTART)
+            else if (status == kUpdateControl.EVENT_STATUS.UPLOAD_OK)
             {
                 RestartUnit askRestart = new RestartUnit();
                 this.WindowState = FormWindowState.Normal;

@@ -169,6 +169,8 @@ namespace KDevice
                 case "":
                     return " OK";
                 case "MACH-NUM":
+                    if (!query && (int.Parse(p[0]) < 0 || int.Parse(p[0]) > 99))
+                        return word + " ERR 003";
                     if (!query)
                         machine = int.Parse(p[0]);
                     return word + " " + machine;
