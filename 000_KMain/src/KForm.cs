@@ -175,13 +175,14 @@ namespace KMain
 
         protected override void OnLoad(EventArgs e)
         {
+            // After the Load handlers, which may size the dialog.
+            base.OnLoad(e);
             Form owner = Owner ?? ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f != this && f.Visible);
             if (StartPosition == FormStartPosition.CenterParent && owner != null && owner != this)
             {
                 StartPosition = FormStartPosition.Manual;
                 Location = new Point(owner.Left + (owner.Width - Width) / 2, owner.Top + (owner.Height - Height) / 2);
             }
-            base.OnLoad(e);
         }
     }
 }
