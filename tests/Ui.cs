@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -173,8 +174,22 @@ namespace Tests
             expected.Add(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f.GetType().Name == "DialogForm", f =>
             {
                 All<ComboBox>(f).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                All<Button>(f).First(b => b.Text == "Open").PerformClick();
+                All<Button>(f).First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
             }));
+        }
+
+        /// <summary>A mouse button pressed at one point of the control, moved and let go at another.</summary>
+        public static void Drag(Control control, Point from, Point to)
+        {
+            Mouse(control, "OnMouseDown", from);
+            Mouse(control, "OnMouseMove", to);
+            Mouse(control, "OnMouseUp", to);
+        }
+
+        static void Mouse(Control control, string handler, Point at)
+        {
+            control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
         }
 
         /// <summary>Runs the message loop until the condition holds or the time is up.</summary>

@@ -277,14 +277,16 @@ namespace PIP4
         }
 
         /// <summary>
-        /// Offline, the view rearranges itself. Online, only the device is asked, and the view
-        /// follows once the reply sets refreshview and the later query replies set refreshsetup.
+        /// Offline, the view rearranges itself and the model takes its layout. Online, only the
+        /// device is asked, and the view follows once the reply sets refreshview and the later
+        /// query replies set refreshsetup.
         /// </summary>
         public void quadWindow()
         {
             if (myConnect == null || !myConnect.isConnected() || isInTakeMode)
             {
                 myWindowManger.quad();
+                TakeLayoutFromView();
                 return;
             }
             myConnect.SendCommand("QUAD_SETUP", false);
@@ -294,10 +296,23 @@ namespace PIP4
             if (myConnect == null || !myConnect.isConnected() || isInTakeMode)
             {
                 myWindowManger.full();
+                TakeLayoutFromView();
                 return;
             }
             String[] p = { (mySetup.ActiveWindow + 1).ToString() };
             myConnect.SendCommand("FULL_SETUP", p, false);
+        }
+
+        /// <summary>
+        /// Stores the windows as the view lays them out, so that a later Save or Update has them.
+        /// </summary>
+        private void TakeLayoutFromView()
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                mySetup.Windows[i].Size = myWindowManger.getWindowsSize(i);
+                mySetup.Windows[i].Position = myWindowManger.getWindowsLocation(i);
+            }
         }
 
         public void ShowZoom()
