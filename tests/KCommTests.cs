@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Text;
 using KComm.Connections;
-using KComm.Parameters;
 using KComm.Protocols;
 using Xunit;
 
@@ -12,19 +10,6 @@ namespace Tests
     /// <summary>The rules of Protocol 3000 and of the connections that the dialogs rest on.</summary>
     public class KCommTests : UiTest
     {
-        private static Connection Open(Rig rig)
-        {
-            ConnectionParamsUDP p = new ConnectionParamsUDP();
-            p.ipAddress = IPAddress.Loopback;
-            p.port = rig.Port;
-            p.hasReceiveThread = true;
-            ConnectionUDP connection = new ConnectionUDP();
-            connection.protocol = new Protocol3000();
-            connection.addConnectionParams(p);
-            connection.Connect();
-            return connection;
-        }
-
         [Fact]
         public void Protocol3000FramesCommandsByTheirWords()
         {
@@ -58,7 +43,7 @@ namespace Tests
         {
             using (Rig rig = new Rig())
             {
-                Connection connection = Open(rig);
+                Connection connection = rig.Open();
                 Assert.Equal("UDP," + rig.Port, connection.SendCommandWaitResponse("NET_PORT", new[] { "UDP" }, true, true));
                 Assert.Equal("", connection.SendCommandWaitResponse("ACTIVE_WINDOW"));
                 connection.Disconnect();
@@ -70,7 +55,7 @@ namespace Tests
         {
             using (Rig rig = new Rig())
             {
-                Connection connection = Open(rig);
+                Connection connection = rig.Open();
                 List<string> reports = new List<string>();
                 connection.FilePacketWasSend += (current, total, error) => reports.Add(current + "/" + total + " " + error);
                 Assert.Equal("~01@LDFW 400 READY", connection.SendWaitResponse("#LDFW 400\r"));
@@ -87,7 +72,7 @@ namespace Tests
         {
             using (Rig rig = new Rig())
             {
-                Connection connection = Open(rig);
+                Connection connection = rig.Open();
                 List<string> reports = new List<string>();
                 connection.FilePacketWasSend += (current, total, error) => reports.Add(current + "/" + total + " " + error);
                 Assert.Contains("READY", connection.SendWaitResponse("#LDFW 400\r"));

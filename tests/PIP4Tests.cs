@@ -13,8 +13,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>PIP4 Controller as Program starts it, with no unit connected.</summary>
-    public class PIP4Tests : UiTest
+    /// <summary>PIP4 Controller as Program starts it, and the helpers that work it.</summary>
+    public abstract class PIP4Test : UiTest
     {
         protected PIPMain main;
         protected WindowManager view;
@@ -49,10 +49,20 @@ namespace Tests
         protected Point Centre(int i)
         {
             Rectangle r = Window(i);
-            Size output = controller.GetSetup().OutputResolution;
-            return new Point((r.X + r.Width / 2) * view.ClientSize.Width / output.Width, (r.Y + r.Height / 2) * view.ClientSize.Height / output.Height);
+            return Pixel(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
         }
 
+        /// <summary>The view's pixel over a point of the output.</summary>
+        protected Point Pixel(Point p)
+        {
+            Size output = controller.GetSetup().OutputResolution;
+            return new Point(p.X * view.ClientSize.Width / output.Width, p.Y * view.ClientSize.Height / output.Height);
+        }
+    }
+
+    /// <summary>PIP4 Controller with no unit connected.</summary>
+    public class PIP4Tests : PIP4Test
+    {
         [Fact]
         public void StartsOfflineWithFourPanelsSplittingTheOutput()
         {

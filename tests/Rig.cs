@@ -5,7 +5,11 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
+using System.Text;
+using KComm.Connections;
 using KComm.Dialogs;
+using KComm.Parameters;
+using KComm.Protocols;
 using KDevice;
 using Xunit;
 
@@ -60,6 +64,32 @@ namespace Tests
             Ui.Expect<ConnectionDlg>(TypeAddressAndConnect);
             Assert.Equal(DialogResult.OK, dlg.ShowDialog());
             return dlg;
+        }
+
+        /// <summary>A connection of the program's kind, made without the dialog.</summary>
+        public Connection Open()
+        {
+            ConnectionParamsUDP p = new ConnectionParamsUDP();
+            p.port = Port;
+            p.hasReceiveThread = true;
+            ConnectionUDP connection = new ConnectionUDP();
+            connection.protocol = new Protocol3000();
+            connection.addConnectionParams(p);
+            connection.Connect();
+            return connection;
+        }
+
+        /// <summary>Sends the unit a command from outside the program and gives its answer.</summary>
+        public string Tell(string command)
+        {
+            using (UdpClient client = new UdpClient())
+            {
+                client.Client.ReceiveTimeout = 2000;
+                byte[] data = Encoding.ASCII.GetBytes(command + "\r");
+                client.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, Port));
+                IPEndPoint from = null;
+                return Encoding.ASCII.GetString(client.Receive(ref from)).Trim();
+            }
         }
 
         public void Dispose()

@@ -189,8 +189,9 @@ namespace PIP4
                     if (currentConnection != null && currentConnection.isConnected()) {
                         Thread.Sleep(2000);
 
-                        // Unlike the Connect path, this one does not attach the data-received
-                        // handler.
+                        // As on the Connect path, the unit's answers go to the controller.
+                        Protocol3000 p3k = (Protocol3000)currentConnection.protocol;
+                        p3k.dataReceived += new KComm.Protocols.Protocol3000.dataReceivedHandler(deviceController.p3k_dataReceived);
                         deviceController.SetConnection(currentConnection);
 
                         //update menus, buttons and texts
