@@ -15,7 +15,6 @@ namespace PIP4
     {
         Connection connect = null;
 
-        private System.ComponentModel.IContainer components = null;
         private KButton cancelButton;
         private KButton okButton;
         private CheckBox cbBorder;
@@ -91,15 +90,6 @@ namespace PIP4
         {
             this.DialogResult = DialogResult.Cancel;
             this.Close();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()
