@@ -16,7 +16,7 @@ namespace KComm.Protocols
 
         public LOGIN loginType = LOGIN.NONE;
 
-        public static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
+        internal static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
 
         /// <summary>The message that asks the unit to answer.</summary>
         public abstract string Handshake { get; }
