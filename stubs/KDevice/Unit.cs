@@ -30,7 +30,7 @@ namespace KDevice
         private static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
         private static readonly string[] WindowWords = { "WND-COORD", "WND-SRC", "FREEZE", "BLANK", "MIRROR-V", "MIRROR-H", "BORDER", "FADE" };
 
-        public bool IsPip
+        private bool IsPip
         {
             get { return Model == "PIP-4"; }
         }

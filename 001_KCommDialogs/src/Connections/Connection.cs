@@ -29,7 +29,7 @@ namespace KComm.Connections
         /// <summary>The most file data one packet carries.</summary>
         public int PacketSize = 150;
 
-        protected const int TIMEOUT_SECONDS = 2;
+        private const int TIMEOUT_SECONDS = 2;
         private const int PACKET_TIMEOUT_SECONDS = 5;
 
         protected ConnectionParams parameters;
