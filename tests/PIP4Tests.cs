@@ -184,17 +184,18 @@ namespace Tests
             });
             Menu("aboutToolStripMenuItem");
 
-            // Exit ends the message loop of its thread, so a thread of its own runs it.
+            // Exit ends the message loop of its thread, so a thread of its own runs the program as
+            // Main does; without Application.Run its quit message would end this thread's next dialog.
             bool closed = false;
             Thread other = new Thread(delegate ()
             {
                 PIPMain program = new PIPMain();
-                program.Show();
-                Ui.Field<ToolStripItem>(program, "exitToolStripMenuItem").PerformClick();
+                program.Shown += delegate { Ui.Field<ToolStripItem>(program, "exitToolStripMenuItem").PerformClick(); };
+                Application.Run(program);
                 closed = !program.Visible;
             });
             other.Start();
-            other.Join();
+            Assert.True(other.Join(10000));
             Assert.True(closed);
         }
     }
