@@ -23,6 +23,7 @@ namespace Tests
         /// <summary>The program's end of the pty pair.</summary>
         public string SerialPath;
         private Process socat;
+        private string unitEnd;
 
         public Rig(string model = "VS-88", Action<Unit> setup = null, bool serial = false)
         {
@@ -36,11 +37,13 @@ namespace Tests
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            string unitEnd = null;
             if (serial)
             {
                 unitEnd = "/tmp/kdevice-" + Port;
                 SerialPath = "/tmp/kclient-" + Port;
+                // A link left by an earlier run may point at a pty that is in use again.
+                File.Delete(unitEnd);
+                File.Delete(SerialPath);
                 socat = Process.Start("socat", "pty,raw,echo=0,link=" + unitEnd + " pty,raw,echo=0,link=" + SerialPath);
                 for (int i = 0; i < 100 && !(File.Exists(unitEnd) && File.Exists(SerialPath)); i++)
                     Thread.Sleep(50);
@@ -96,7 +99,13 @@ namespace Tests
         {
             Unit.Stop();
             if (socat != null)
+            {
+                // Killed, socat cannot remove its links itself.
                 socat.Kill();
+                socat.WaitForExit();
+                File.Delete(unitEnd);
+                File.Delete(SerialPath);
+            }
         }
     }
 }
