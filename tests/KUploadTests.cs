@@ -264,17 +264,14 @@ namespace Tests
             {
                 Start();
                 Connect(rig);
-                Ui.Expect<ErrorDialog>(e =>
+                Action<ErrorDialog> refused = e =>
                 {
                     Assert.Equal("This driver is not a valid\r\ndriver for this unit", Text(e));
                     Ui.Press(e, "OK");
-                });
+                };
+                Ui.Expect(refused);
                 UploadFile(MakeFile("fw_PIP_4.kfw", 300));
-                Ui.Expect<ErrorDialog>(e =>
-                {
-                    Assert.Equal("This driver is not a valid\r\ndriver for this unit", Text(e));
-                    Ui.Press(e, "OK");
-                });
+                Ui.Expect(refused);
                 UploadFile(MakePacket("pip4.kpt", "PIP-4", MakeFile("VS_88.kfw", 300)));
                 Ui.WaitFor(() => false, 500);
                 Assert.DoesNotContain(rig.Unit.Received(), r => r.StartsWith("#LD"));

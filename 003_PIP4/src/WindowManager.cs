@@ -76,17 +76,19 @@ namespace WindowsManager
         {
             if (width <= 0 || height <= 0)
                 return;
+            Size size = new Size(width, height);
             foreach (Panel panel in panels)
-                panel.Bounds = Rescale(panel.Bounds, width, height);
-            zoom = Rescale(zoom, width, height);
+                panel.Bounds = ScaleTo(panel.Bounds, size);
+            zoom = ScaleTo(zoom, size);
             output = new Size(width, height);
             Invalidate();
         }
 
-        private Rectangle Rescale(Rectangle r, int width, int height)
+        /// <summary>A rectangle of the output, in a space of the given size.</summary>
+        private Rectangle ScaleTo(Rectangle r, Size size)
         {
-            return Rectangle.FromLTRB(r.Left * width / output.Width, r.Top * height / output.Height,
-                r.Right * width / output.Width, r.Bottom * height / output.Height);
+            return Rectangle.FromLTRB(r.Left * size.Width / output.Width, r.Top * size.Height / output.Height,
+                r.Right * size.Width / output.Width, r.Bottom * size.Height / output.Height);
         }
 
         /// <summary>Adds a panel in its own colour, which turns lighter while it is the selected one.</summary>
@@ -215,9 +217,7 @@ namespace WindowsManager
 
         private Rectangle ToControl(Rectangle r)
         {
-            Size client = ClientSize;
-            return Rectangle.FromLTRB(r.Left * client.Width / output.Width, r.Top * client.Height / output.Height,
-                r.Right * client.Width / output.Width, r.Bottom * client.Height / output.Height);
+            return ScaleTo(r, ClientSize);
         }
 
         private Point ToOutput(Point p)

@@ -34,5 +34,22 @@ namespace KComm.Protocols
 
         /// <summary>Raises the protocol's own event for a message of the unit.</summary>
         public abstract void Receive(string message);
+
+        /// <summary>Takes the first line, up to the end character, out of what was received, or gives null.</summary>
+        protected static string NextLine(StringBuilder received, char end)
+        {
+            string text = received.ToString();
+            int length = text.IndexOf(end);
+            if (length < 0)
+                return null;
+            received.Remove(0, length + 1);
+            return text.Substring(0, length).Trim();
+        }
+
+        /// <summary>The parameter at the index as a number, 0 when there is none.</summary>
+        protected static int Number(string[] parameters, int index)
+        {
+            return parameters != null && parameters.Length > index ? int.Parse(parameters[index]) : 0;
+        }
     }
 }

@@ -29,9 +29,7 @@ namespace KComm.Protocols
         /// <summary>The name is the instruction number; the parameters are its two data bytes.</summary>
         public override string Command(string name, string[] parameters, bool query)
         {
-            int input = parameters != null && parameters.Length > 0 ? int.Parse(parameters[0]) : 0;
-            int output = parameters != null && parameters.Length > 1 ? int.Parse(parameters[1]) : 0;
-            return Message(int.Parse(name), input, output, 1);
+            return Message(int.Parse(name), Number(parameters, 0), Number(parameters, 1), 1);
         }
 
         public override string NextMessage(StringBuilder received)

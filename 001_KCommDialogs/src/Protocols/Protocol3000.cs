@@ -52,12 +52,7 @@ namespace KComm.Protocols
 
         public override string NextMessage(StringBuilder received)
         {
-            string text = received.ToString();
-            int end = text.IndexOf('\n');
-            if (end < 0)
-                return null;
-            received.Remove(0, end + 1);
-            return text.Substring(0, end).Trim();
+            return NextLine(received, '\n');
         }
 
         /// <summary>The word: "#NAME? 1\r" and "~01@NAME Room1" both give "NAME".</summary>
@@ -70,9 +65,15 @@ namespace KComm.Protocols
 
         public override string Parameters(string reply)
         {
-            int space = reply.IndexOf(' ', reply.IndexOf('@') + 1);
-            string parameters = space < 0 ? "" : reply.Substring(space + 1).Trim();
+            string parameters = ParameterText(reply);
             return parameters.StartsWith("ERR") ? "" : parameters;
+        }
+
+        /// <summary>What follows the word, an error's "ERR nnn" included.</summary>
+        private static string ParameterText(string reply)
+        {
+            int space = reply.IndexOf(' ', reply.IndexOf('@') + 1);
+            return space < 0 ? "" : reply.Substring(space + 1).Trim();
         }
 
         /// <summary>
@@ -93,8 +94,7 @@ namespace KComm.Protocols
                 if (pair.Value == word)
                     type = pair.Key;
             }
-            int space = message.IndexOf(' ', at);
-            string parameters = space < 0 ? "" : message.Substring(space + 1).Trim();
+            string parameters = ParameterText(message);
             string[] data = parameters.StartsWith("ERR") ? new string[] { parameters } : parameters.Split(',');
             if (dataReceived != null)
                 dataReceived(data, type, kid);

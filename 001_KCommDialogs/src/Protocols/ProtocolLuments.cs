@@ -21,12 +21,7 @@ namespace KComm.Protocols
 
         public override string NextMessage(StringBuilder received)
         {
-            string text = received.ToString();
-            int end = text.IndexOf('\r');
-            if (end < 0)
-                return null;
-            received.Remove(0, end + 1);
-            return text.Substring(0, end).Trim();
+            return NextLine(received, '\r');
         }
 
         public override string Key(string message)
@@ -99,9 +94,7 @@ namespace KComm.Protocols
         /// <summary>The name is the second command byte; the parameters are the two data bytes.</summary>
         public override string Command(string name, string[] parameters, bool query)
         {
-            int data1 = parameters != null && parameters.Length > 0 ? int.Parse(parameters[0]) : 0;
-            int data2 = parameters != null && parameters.Length > 1 ? int.Parse(parameters[1]) : 0;
-            return Frame(0, int.Parse(name), data1, data2);
+            return Frame(0, int.Parse(name), Number(parameters, 0), Number(parameters, 1));
         }
 
         public override string NextMessage(StringBuilder received)
