@@ -179,6 +179,37 @@ namespace Tests
         }
 
         [Fact]
+        public void PLumensPreStepGoesOverUsb()
+        {
+            string link = "/dev/serial/by-id/usb-Telvilor_VS-88_0002-if00";
+            using (Rig rig = new Rig("VS-88", u => u.Protocol = "PLumens", true))
+            {
+                Directory.CreateDirectory("/dev/serial/by-id");
+                System.Diagnostics.Process.Start("ln", "-sf " + rig.SerialPath + " " + link).WaitForExit();
+                try
+                {
+                    ConnectionDlg dlg = new ConnectionDlg();
+                    dlg.protocol = ProtocolName.PLumens;
+                    Ui.Expect<ConnectionDlg>(d =>
+                    {
+                        Ui.Click(d.rbnUSB);
+                        Ui.Press(d, "Refresh Ports");
+                        d.cmbUSBPorts.Text = link;
+                        Ui.Press(d, "Connect");
+                    });
+                    Assert.Equal(DialogResult.OK, dlg.ShowDialog());
+                    // The serial switch to Protocol 3000 goes first, on the same line.
+                    Assert.EndsWith("Y 0 750 0|V 0 0 0", string.Join("|", rig.Unit.Received()));
+                    dlg.connect.Disconnect();
+                }
+                finally
+                {
+                    File.Delete(link);
+                }
+            }
+        }
+
+        [Fact]
         public void AnswersReachDataReceivedOnTheUiThread()
         {
             using (Rig rig = new Rig())

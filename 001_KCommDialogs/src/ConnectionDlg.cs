@@ -639,7 +639,8 @@ namespace KComm.Dialogs
                     }
                     else
                     {
-                        con = new ConnectionUDP();
+                        // The pre-step goes over the main connection's transport.
+                        con = rbnUSB.Checked ? new ConnectionSerial() : IsUDP ? (Connection)new ConnectionUDP() : new ConnectionTCP();
                     }
                     con.addConnectionParams(p);
                     con.Connect();
