@@ -201,7 +201,8 @@ namespace Tests
                 Ui.WaitFor(() => false, 500);
                 Assert.Equal("Room-1", rig.Unit["NAME"]);
                 Assert.Equal("UDP," + rig.Port, rig.Unit["ETH-PORT:UDP"]);
-                Assert.Equal("01", Get<KEdit>("ed_kid").EditText);
+                Assert.DoesNotContain("#MACH-NUM 120", rig.Unit.Received());
+                Assert.Equal("120", Get<KEdit>("ed_kid").EditText);
             }
         }
 

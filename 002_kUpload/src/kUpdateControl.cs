@@ -161,6 +161,7 @@ namespace kUpload
                 {
                     bool goFile = true;
                     fileToSend = 0;
+                    _ErrorWasOcurred = false;
                     //Get kpt file list
                     if (lb_fileType.Text == "PACKET")
                     {
@@ -469,6 +470,10 @@ namespace kUpload
             else if (e.Error != null)
             {
                 Console.WriteLine("Worker exception: " + e.Error.ToString());
+                EnableControl = true;
+                errorMessage = e.Error.Message;
+                if (statusChanged != null)
+                    statusChanged(this, EVENT_STATUS.UPLOAD_ERROR);
             }
             else if (_ErrorWasOcurred)
             {

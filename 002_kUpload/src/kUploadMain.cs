@@ -125,10 +125,11 @@ namespace kUpload
                     KComm.Dialogs.LogInDialog logInDialog = new KComm.Dialogs.LogInDialog(currentConnection);
                     logInDialog.ShowDialog();
                     logInDialog.BringToFront();
-                    // Cancelling the login leaves currentConnection set but not logged in. The
-                    // method then returns before wiring any events or reading the unit.
+                    // Cancelling the login drops the link. The method then returns before
+                    // wiring any events or reading the unit.
                     if (logInDialog.DialogResult == DialogResult.Cancel)
                     {
+                        currentConnection.Disconnect();
                         ErrorDialog ambox = new ErrorDialog("Security is activated on this device.", true);
                         this.WindowState = FormWindowState.Normal;
                         this.BringToFront();
@@ -394,10 +395,9 @@ namespace kUpload
                     currentConnection.SendCommand("NET_PORT", new string[] { "TCP", ed_tcp_local.EditText }, false);
                 }
             }
-            // This block sits outside the validation check, so a changed ID is sent even when
-            // validateFields fails. UNIT_NAME is queried again afterward because its reply
-            // refreshes the ID field.
-            if (ed_kid.TextWasChanged)
+            // A changed ID is sent only when validateFields passed (ErrorMessage stays empty).
+            // UNIT_NAME is queried again afterward because its reply refreshes the ID field.
+            if (ed_kid.TextWasChanged && ErrorMessage == "")
             {
                 currentConnection.SendCommand("MACH_NUM", new string[] { ed_kid.EditText }, false);
                 currentConnection.SendCommand("UNIT_NAME");
@@ -484,7 +484,7 @@ namespace kUpload
             if (ed_kid.ControlEnable)
             {
                 // A failed parse sets kid to 0, so non-numeric text shows only the empty-ID
-                // message. The range check tests only the upper bound: 100 fails and 99 passes.
+                // message. The range check fails -1 and 100 and passes 0 and 99.
                 int kid = 1;
                 bool isAnUINT = int.TryParse(ed_kid.EditText, out kid);
             
@@ -496,7 +496,7 @@ namespace kUpload
                     pb_knet_error.Visible = true;
                 }
                 
-                if (kid>99)
+                if ((kid < 0) || (kid > 99))
                 {
                     string msg = "Invald K-NET ID (0-99)\n\r";
                     toolTip1.SetToolTip(pb_knet_error, msg);
