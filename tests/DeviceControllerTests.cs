@@ -46,6 +46,7 @@ namespace Tests
             Assert.True(setup.Windows[2].Freeze);
             Assert.True(setup.Windows[3].Blank);
             Assert.Equal(1, setup.Windows[3].Input);
+            Assert.Equal(-1, setup.GetWindowForInput(5));
             Assert.Equal(2, setup.ActiveWindow);
             Assert.Equal(1, setup.OverScanMode);
             Assert.True(setup.ShowZoomPanel);

@@ -192,6 +192,10 @@ namespace Tests
                 Menu("effectsToolStripMenuItem1");
                 Assert.True(Ui.WaitFor(() => rig.Unit["BORDER:4"] == "4,1"));
                 Assert.Equal("4,1", rig.Unit["FADE:4"]);
+
+                // Shown without a connection, the dialog's OK only closes it.
+                Ui.Answer<SourceDlg>("OK");
+                Assert.Equal(DialogResult.OK, new SourceDlg().ShowDialog());
             }
         }
 

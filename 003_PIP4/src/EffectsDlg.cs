@@ -72,6 +72,7 @@ namespace PIP4
 
         private void SetValuesToDevice()
         {
+            if (connect == null) return;
             String[] p = { nudChannel.Value.ToString(), Convert.ToInt32(cbBorder.Checked).ToString() };
             connect.SendCommand("BORDER", p, false);
 

@@ -408,8 +408,8 @@ namespace PIP4
             SaveFileDialog sD = new SaveFileDialog();
             // With AddExtension on and the filter at *.pip4, the filter's extension is applied;
             // DefaultExt is used only when the selected filter has no extension, for example "All
-            // files".
-            sD.DefaultExt = "xml";
+            // files", so a name typed there also gets .pip4.
+            sD.DefaultExt = "pip4";
             sD.AddExtension = true;
             sD.Filter = "Telvilor PIP4 file (*.pip4)|*.pip4|All files (*.*)|*.*";
             sD.RestoreDirectory = true;

@@ -115,6 +115,8 @@ namespace PIP4
         /// </summary>
         private void SetValuesToDevice()
         {
+            // Without a connection there is nothing to write; OK only closes the dialog.
+            if (connect == null) return;
             String[] p = { nudChannel.Value.ToString(), nudVideo.Value.ToString() };
 
             connect.SendCommand("WINDOW_SOURCE", p, false);

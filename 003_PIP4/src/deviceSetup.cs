@@ -46,21 +46,17 @@ namespace PIP4
             }
         }
 
-        // return index of window currently connected to 'inputindex'
+        // return index of window currently connected to 'inputindex', or -1 when none is
         public int GetWindowForInput(int inputindex)
         {
-            // Scans only the first six windows whatever the list length; fewer than six windows
-            // throws ArgumentOutOfRangeException before a match past the end.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < Windows.Count; i++)
             {
                 if (Windows[i].Input == inputindex)
                 {
                     return i;
                 }
             }
-            // Zero is also a real window index, so "no window shows this input" cannot be told
-            // apart from window 0.
-            return 0;
+            return -1;
         }
 
         /// <summary>
@@ -95,13 +91,13 @@ namespace PIP4
             try
             {
                 XmlSerializer reader = new XmlSerializer(typeof(DeviceSetup));
-                // If Deserialize throws, the file is not closed.
-                FileStream file = new FileStream(filename, FileMode.Open);
-
-                // The device is replaced only when deserialization succeeds; on failure the
-                // caller's object is left as it was.
-                device = (DeviceSetup)reader.Deserialize(file);
-                file.Close();
+                // The file is closed whether or not Deserialize throws.
+                using (FileStream file = new FileStream(filename, FileMode.Open))
+                {
+                    // The device is replaced only when deserialization succeeds; on failure the
+                    // caller's object is left as it was.
+                    device = (DeviceSetup)reader.Deserialize(file);
+                }
             }
             catch (Exception e)
             {
