@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO.Ports;
-using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using KMain;
@@ -474,9 +473,9 @@ namespace KComm.Dialogs
             // unknown value leaves no radio button checked, and btn_connect_Click then takes the
             // network path.
             var connType = Settings.Default.connectionSelected;
-            this.rbnEthernet.Checked = connType.Equals("UDP"); ;
-            this.rbnUSB.Checked = connType.Equals("USB"); ;
-            this.rbnSerial.Checked = connType.Equals("RS232"); ;
+            this.rbnEthernet.Checked = connType.Equals("UDP");
+            this.rbnUSB.Checked = connType.Equals("USB");
+            this.rbnSerial.Checked = connType.Equals("RS232");
 
             
         }
@@ -488,7 +487,7 @@ namespace KComm.Dialogs
 
         #endregion
 
-        #region Finale
+        #region Buttons
 
         private void btn_connect_Click(object sender, EventArgs e)
         {
@@ -540,8 +539,7 @@ namespace KComm.Dialogs
                 if (IsUDP)
 	            {
                     var cpu = new ConnectionParamsUDP();
-                    var _add = tb_udpAddress.getIpValue();
-                    cpu.ipAddress = IPAddress.Parse(_add.ToString());
+                    cpu.ipAddress = tb_udpAddress.getIpValue();
                     // A port that is empty or not a number falls back to 50000 instead of failing
                     // the connect.
                     try
@@ -556,16 +554,14 @@ namespace KComm.Dialogs
 
                     par = cpu;
 
-                    var _connect = new ConnectionUDP();
-                    _connect.ConnectionError += new Connection.ConnectionErrorHandler(connect_ConnectionError);
-                    this.connect = _connect;
+                    this.connect = new ConnectionUDP();
+                    connect.ConnectionError += new Connection.ConnectionErrorHandler(connect_ConnectionError);
 	            }
                 else
                 {
                     var cpu = new ConnectionParamsTCP();
 
-                    var _add = tb_udpAddress.getIpValue();
-                    cpu.ipAddress = IPAddress.Parse(_add.ToString());
+                    cpu.ipAddress = tb_udpAddress.getIpValue();
                     try
                     {
                         cpu.port = int.Parse(tb_udpPort.EditText);
@@ -578,21 +574,18 @@ namespace KComm.Dialogs
 
                     par = cpu;
 
-                    var _connect = new ConnectionTCP();
-                    _connect.ConnectionError += new Connection.ConnectionErrorHandler(connect_ConnectionError);
-                    this.connect = _connect;
+                    this.connect = new ConnectionTCP();
+                    connect.ConnectionError += new Connection.ConnectionErrorHandler(connect_ConnectionError);
                 }
             }
 
             switch (protocol)
             {
                 case ProtocolName.P3000:
-                    var _protocol = new Protocol3000();
-                    connect.protocol = _protocol;
+                    connect.protocol = new Protocol3000();
                     break;
                 case ProtocolName.PLumens:
-                    var _protocolL = new ProtocolLuments();
-                    connect.protocol = _protocolL;
+                    connect.protocol = new ProtocolLuments();
                     break;
                 case ProtocolName.P2000:
                     var _protocol2000 = new Protocol2000();
@@ -600,16 +593,14 @@ namespace KComm.Dialogs
                     connect.protocol = _protocol2000;
                     break;
                 case ProtocolName.PLumens747:
-                    var _protocolN = new PLumensNative(ProtocolName.PLumens747);
-                    connect.protocol = _protocolN;
+                    connect.protocol = new PLumensNative(ProtocolName.PLumens747);
                     // Only the RS232 choice is forced to 9600 baud here; USB keeps the serial
                     // parameters' own baud.
                     if(rbnSerial.Checked)
                         ((ConnectionParamSerial)par).baud = 9600;
                     break;
                 case ProtocolName.PLumens728:
-                    var _protocolN2 = new PLumensNative(ProtocolName.PLumens728);
-                    connect.protocol = _protocolN2;
+                    connect.protocol = new PLumensNative(ProtocolName.PLumens728);
                     if (rbnSerial.Checked)
                         ((ConnectionParamSerial)par).baud = 9600;
                     break;
