@@ -29,7 +29,7 @@ namespace kUpload
 		private void InitializeComponent()
 		{
             this.kUpdateControl1 = new kUpload.kUpdateControl();
-            this.kButton1 = new KMain.KControls.KButton();
+            this.btn_close = new KMain.KControls.KButton();
             this.SuspendLayout();
             // 
             // kUpdateControl1
@@ -41,23 +41,23 @@ namespace kUpload
             this.kUpdateControl1.TabIndex = 50;
             this.kUpdateControl1.statusChanged += new kUpload.kUpdateControl.statusChangedHandler(this.kUpdateControl1_statusChanged);
             // 
-            // kButton1
+            // btn_close
             // 
-            this.kButton1.BackColor = System.Drawing.Color.White;
-            this.kButton1.ButtonBorderColor = System.Drawing.Color.White;
-            this.kButton1.ButtonText = "CLOSE";
-            this.kButton1.Location = new System.Drawing.Point(388, 341);
-            this.kButton1.Name = "kButton1";
-            this.kButton1.Size = new System.Drawing.Size(75, 27);
-            this.kButton1.TabIndex = 51;
-            this.kButton1.Click += new System.EventHandler(this.kButton1_Click);
+            this.btn_close.BackColor = System.Drawing.Color.White;
+            this.btn_close.ButtonBorderColor = System.Drawing.Color.White;
+            this.btn_close.ButtonText = "CLOSE";
+            this.btn_close.Location = new System.Drawing.Point(388, 341);
+            this.btn_close.Name = "btn_close";
+            this.btn_close.Size = new System.Drawing.Size(75, 27);
+            this.btn_close.TabIndex = 51;
+            this.btn_close.Click += new System.EventHandler(this.btn_close_Click);
             // 
             // FirmwareUpdate
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(485, 379);
-            this.Controls.Add(this.kButton1);
+            this.Controls.Add(this.btn_close);
             this.Controls.Add(this.kUpdateControl1);
             this.Name = "FirmwareUpdate";
             this.Resizable = false;
@@ -67,13 +67,13 @@ namespace kUpload
             this.ShowTitleIcon = false;
             this.Text = "FirmwareUpdate";
             this.Controls.SetChildIndex(this.kUpdateControl1, 0);
-            this.Controls.SetChildIndex(this.kButton1, 0);
+            this.Controls.SetChildIndex(this.btn_close, 0);
             this.ResumeLayout(false);
 
 		}
 		#endregion
 
 		private kUpdateControl kUpdateControl1;
-    private KMain.KControls.KButton kButton1;
+    private KMain.KControls.KButton btn_close;
 	}
 }

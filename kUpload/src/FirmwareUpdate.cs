@@ -23,7 +23,7 @@ namespace kUpload
       this.kUpdateControl1.SetConnection(connection);
     }
 
-		private void kButton1_Click(object sender, EventArgs e)
+		private void btn_close_Click(object sender, EventArgs e)
 		{
 			// Close reports Cancel, the same result as a cancelled upload.
 			DialogResult = System.Windows.Forms.DialogResult.Cancel;

@@ -27,7 +27,7 @@ namespace kUpload
         /// Starts at the UDP size and is replaced by the packet file's own packet_size when a
         /// PACKET file is uploaded; SetConnection applies whatever value it holds at that moment.
         /// </summary>
-        private int packetSize = 150;
+        private int packetSize = UDP_PACKET_SIZE;
         public string connectedModelName = "";
         public string errorMessage = "";
         private const int SERIAL_PACKET_SIZE = 50;
@@ -195,7 +195,7 @@ namespace kUpload
                             packetSize = int.Parse(pr.packet_size);
                             // Matched by full type name, so a subclass of either connection keeps
                             // its current packet size.
-                            string t = currentConnection.GetType().FullName.ToString();
+                            string t = currentConnection.GetType().FullName;
                             if (t == "KComm.Connections.ConnectionUDP")
                                 ((ConnectionUDP)currentConnection).PacketSize = packetSize;
                             else if (t == "KComm.Connections.ConnectionSerial")
@@ -252,7 +252,7 @@ namespace kUpload
         public void SetConnection(KComm.Connections.Connection connection)
         {
             currentConnection = connection;
-            string t = currentConnection.GetType().FullName.ToString();
+            string t = currentConnection.GetType().FullName;
             if (t == "KComm.Connections.ConnectionUDP")
                 ((ConnectionUDP)currentConnection).PacketSize = packetSize;
             else if (t == "KComm.Connections.ConnectionSerial")
@@ -274,10 +274,9 @@ namespace kUpload
             {
                 filetype = type;
                 EnableControl = false;
-                BackgroundWorker bw = new BackgroundWorker();
-                bw.WorkerReportsProgress = true;
-                bw.WorkerSupportsCancellation = true;
-                _bw = bw;
+                _bw = new BackgroundWorker();
+                _bw.WorkerReportsProgress = true;
+                _bw.WorkerSupportsCancellation = true;
                 _bw.DoWork += new DoWorkEventHandler(bw_DoWork);
                 _bw.ProgressChanged += new ProgressChangedEventHandler(bw_ProgressChanged);
                 _bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
@@ -300,8 +299,7 @@ namespace kUpload
                 {
                     // The ARM9 erase is given a fixed three minutes; the UI thread stays busy and
                     // is kept alive only by DoEvents in this loop.
-                    DateTime readyTime = new DateTime();
-                    readyTime = DateTime. Now.AddMinutes(3);
+                    DateTime readyTime = DateTime.Now.AddMinutes(3);
                     buffer = "#FCT-ARM9-ERASE\r";
                     Console.WriteLine(buffer);
 

@@ -464,7 +464,7 @@ namespace kUpload
             this.btn_cancel.Name = "btn_cancel";
             this.btn_cancel.Size = new System.Drawing.Size(76, 24);
             this.btn_cancel.TabIndex = 51;
-            this.btn_cancel.Click += new System.EventHandler(this.kButton1_Click);
+            this.btn_cancel.Click += new System.EventHandler(this.btn_cancel_Click);
             // 
             // lb_adminuser
             // 

@@ -33,7 +33,7 @@ namespace kUpload
         public kUploadMain()
         {
             KStyle.K_PORGRAM_NAME = "K-UPLOAD";
-            KStyle.K_PORGRAM_VERSION=Application.ProductVersion.ToString();
+            KStyle.K_PORGRAM_VERSION=Application.ProductVersion;
             KStyle.SetStyle(KStyle.K_STYLES.ORANGE, KStyle.K_CATEGORY.UPLOAD);
             InitializeComponent();
             showSplash();
@@ -178,7 +178,6 @@ namespace kUpload
 
                         if (noEthernetDevice)
                         {
-                            noEthernetDevice = true;
                             ed_udp_local.setEnable(false);
                             ed_tcp_local.setEnable(false);
                             ed_ipaddress.setEnable(false);
@@ -441,20 +440,20 @@ namespace kUpload
             }
             
             // Both port checks run only when the IP field is enabled, so they are skipped on units
-            // without Ethernet. Both checks reuse udpPort as the parse target.
+            // without Ethernet.
             if (ed_ipaddress.ControlEnable)
             {
                 //UDP
-                int udpPort = 0;
+                int port;
                     
-                if (int.TryParse(ed_udp_local.EditText,out udpPort)==false)
+                if (int.TryParse(ed_udp_local.EditText,out port)==false)
                 {
                     string msg = "Invald UDP local port (0-65535)\n\r";
                     toolTip1.SetToolTip(pb_udp_error, msg);
                     ErrorMessage += msg;
                     pb_udp_error.Visible = true;
                 }
-                else if ((udpPort<0) || (udpPort>65535))
+                else if ((port<0) || (port>65535))
                 {
                     string msg = "Invald UDP local port (0-65535)\n\r";
                     toolTip1.SetToolTip(pb_udp_error, msg);
@@ -464,14 +463,14 @@ namespace kUpload
                 
                 
                 //TCP
-                if (int.TryParse(ed_tcp_local.EditText, out udpPort) == false)
+                if (int.TryParse(ed_tcp_local.EditText, out port) == false)
                 {
                     string msg = "Invald TCP local port (0-65535)\n\r";
                     toolTip1.SetToolTip(pb_tcp_error, msg);
                     ErrorMessage += msg;
                     pb_tcp_error.Visible = true;
                 }
-                else if ((udpPort < 0) || (udpPort > 65535))
+                else if ((port < 0) || (port > 65535))
                 {
                     string msg = "Invald TCP local port (0-65535)\n\r";
                     toolTip1.SetToolTip(pb_tcp_error, msg);
@@ -485,7 +484,7 @@ namespace kUpload
             {
                 // A failed parse sets kid to 0, so non-numeric text shows only the empty-ID
                 // message. The range check fails -1 and 100 and passes 0 and 99.
-                int kid = 1;
+                int kid;
                 bool isAnUINT = int.TryParse(ed_kid.EditText, out kid);
             
                 if (isAnUINT==false)
@@ -551,7 +550,7 @@ namespace kUpload
         /// Cancel reads the values back from the unit and hides the error icons. The K-NET icon is
         /// not among those hidden.
         /// </summary>
-        private void kButton1_Click(object sender, EventArgs e)
+        private void btn_cancel_Click(object sender, EventArgs e)
         {
             getUnitInfo();
             pb_unitName_error.Visible = false;
