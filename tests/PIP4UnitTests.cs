@@ -189,7 +189,7 @@ namespace Tests
                     Ui.Find<CheckBox>(d, "cbBorder").Checked = true;
                     Ui.Press(d, "OK");
                 });
-                Menu("effectsToolStripMenuItem1");
+                Menu("effectsToolStripMenuItem");
                 Assert.True(Ui.WaitFor(() => rig.Unit["BORDER:4"] == "4,1"));
                 Assert.Equal("4,1", rig.Unit["FADE:4"]);
 

@@ -71,7 +71,7 @@ namespace PIP4
         public void Init()
         {
             myWindowManger.Maximizable = true;
-            myWindowManger.Ordered = true; ;
+            myWindowManger.Ordered = true;
 
             for (int i = 0; i < 4; i++)
             {
@@ -147,7 +147,7 @@ namespace PIP4
             if (myConnect == null || !myConnect.isConnected())
                 return;
 
-            String[] param = new String[1];
+            String[] param;
             for (int i = 0; i < 4; i++)
             {
                 Thread.Sleep(100);
@@ -377,32 +377,32 @@ namespace PIP4
         /// Parses one device reply into the model and raises the refresh flags. A bad number or a
         /// window index outside 1 to 4 throws, and the whole reply is dropped.
         /// </summary>
-        public void p3k_dataReceived(String[] coord, String type, int kid)
+        public void p3k_dataReceived(String[] data, String type, int kid)
         {
-            // coord must hold at least one field, because this check is outside the try. Replies
+            // data must hold at least one field, because this check is outside the try. Replies
             // carrying ERR 002 are ignored.
-            if (coord[0].Contains("ERR 002")) return;
+            if (data[0].Contains("ERR 002")) return;
             try
             {
                 switch (type)
                 {
                     case "WIN_COORD":
 
-                        if (coord.Length == 5)
+                        if (data.Length == 5)
                         {
-                            int i = Convert.ToInt32(coord[0]);
+                            int i = Convert.ToInt32(data[0]);
                             if (i == 0)
                             {
                                 // Window 0 is the output. Only its second corner is kept, so
                                 // 0,0,0,720,480 gives 720x480.
-                                mySetup.OutputResolution = new Size(Convert.ToInt32(coord[3]), Convert.ToInt32(coord[4]));
+                                mySetup.OutputResolution = new Size(Convert.ToInt32(data[3]), Convert.ToInt32(data[4]));
                             }
                             else
                             {
-                                mySetup.Windows[i - 1].Position = new Point(Convert.ToInt32(coord[1]), Convert.ToInt32(coord[2]));
+                                mySetup.Windows[i - 1].Position = new Point(Convert.ToInt32(data[1]), Convert.ToInt32(data[2]));
                                 // Corners become position and size: 1,10,20,70,60 gives (10,20)
                                 // and 60x40.
-                                mySetup.Windows[i - 1].Size = new Size(Convert.ToInt32(coord[3]) - Convert.ToInt32(coord[1]), Convert.ToInt32(coord[4]) - Convert.ToInt32(coord[2]));
+                                mySetup.Windows[i - 1].Size = new Size(Convert.ToInt32(data[3]) - Convert.ToInt32(data[1]), Convert.ToInt32(data[4]) - Convert.ToInt32(data[2]));
                             }
                             refreshsetup = true;
                         }
@@ -410,55 +410,54 @@ namespace PIP4
                     case "ZOOM":
                         // ZOOM raises no refresh flag. The view picks it up on a LoadSetup
                         // triggered by another reply.
-                        if (coord.Length > 0)
+                        if (data.Length > 0)
                         {
-                            if (Convert.ToInt32(coord[0]) == 0)
+                            if (Convert.ToInt32(data[0]) == 0)
                             {
                                 mySetup.ShowZoomPanel = false;
                             }
                             else
                             {
                                 // A nonzero state without coordinates leaves the model unchanged.
-                                if (coord.Length > 2)
+                                if (data.Length > 2)
                                 {
                                     mySetup.ShowZoomPanel = true;
-                                    int x = Convert.ToInt32(coord[1]);
-                                    int y = Convert.ToInt32(coord[2]);
+                                    int x = Convert.ToInt32(data[1]);
+                                    int y = Convert.ToInt32(data[2]);
                                     mySetup.ZoomLocation = new Point(x, y);
                                 }
                             }
                         }
                         break;
                     case "FREEZE":
-                        if (coord.Length == 2)
+                        if (data.Length == 2)
                         {
-                            mySetup.Windows[Convert.ToInt32(coord[0]) - 1].Freeze = (Convert.ToInt32(coord[1]) == 1);
+                            mySetup.Windows[Convert.ToInt32(data[0]) - 1].Freeze = (Convert.ToInt32(data[1]) == 1);
                             refreshsetup = true;
                         }
                         break;
                     case "BLANK":
-                        if (coord.Length == 2)
+                        if (data.Length == 2)
                         {
-                            bool bBlank = (Convert.ToInt32(coord[1]) == 1);
-                            mySetup.Windows[Convert.ToInt32(coord[0]) - 1].Blank = bBlank;
+                            mySetup.Windows[Convert.ToInt32(data[0]) - 1].Blank = (Convert.ToInt32(data[1]) == 1);
                             refreshsetup = true;
 
                         }
                         break;
                     case "WINDOW_SOURCE":
-                        if (coord.Length == 2)
+                        if (data.Length == 2)
                         {
                             // The device counts inputs from 1; the model keeps them 0-based.
-                            mySetup.Windows[Convert.ToInt32(coord[0]) - 1].Input = Convert.ToInt32(coord[1]) - 1;
+                            mySetup.Windows[Convert.ToInt32(data[0]) - 1].Input = Convert.ToInt32(data[1]) - 1;
                             refreshsetup = true;
                         }
                         break;
                     case "ACTIVE_WINDOW":
-                        mySetup.ActiveWindow = Convert.ToInt32(coord[0]) - 1;
+                        mySetup.ActiveWindow = Convert.ToInt32(data[0]) - 1;
                         refreshsetup = true;
                         break;
                     case "OVERSCAN":
-                        mySetup.OverScanMode = Convert.ToInt32(coord[0]);
+                        mySetup.OverScanMode = Convert.ToInt32(data[0]);
                         refreshsetup = true;
                         break;
                     // These replies only say the layout changed, so a full query is scheduled.

@@ -292,7 +292,7 @@ namespace PIP4
         }
         #endregion
 
-        private void effectsToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void effectsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             EffectsDlg dlg = new EffectsDlg();
             dlg.SetConnection(currentConnection);
@@ -415,9 +415,7 @@ namespace PIP4
             sD.RestoreDirectory = true;
 
             if (sD.ShowDialog() == DialogResult.OK) {
-                string filname = sD.FileName;
-                DeviceSetup setup = deviceController.GetSetup();
-                DeviceSetup.CreateXml(filname, setup);
+                DeviceSetup.CreateXml(sD.FileName, deviceController.GetSetup());
             }
         }
         #endregion
@@ -470,7 +468,7 @@ namespace PIP4
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
         private KMain.KControls.KToolStripButton kToolStripButtonQuad;
         private KMain.KControls.KToolStripButton kToolStripButtonFull;
-        private System.Windows.Forms.ToolStripMenuItem effectsToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem effectsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem sourceToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem overScanToolStripMenuItem;
         private System.Windows.Forms.Label lblStatus;
@@ -506,7 +504,7 @@ namespace PIP4
             this.fullToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.zoomToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.setupToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.effectsToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.effectsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.sourceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.overScanToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.storeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -678,7 +676,7 @@ namespace PIP4
             // setupToolStripMenuItem
             // 
             this.setupToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.effectsToolStripMenuItem1,
+            this.effectsToolStripMenuItem,
             this.sourceToolStripMenuItem,
             this.overScanToolStripMenuItem,
             this.storeToolStripMenuItem,
@@ -691,12 +689,12 @@ namespace PIP4
             this.setupToolStripMenuItem.Text = "Setup";
             this.setupToolStripMenuItem.Click += new System.EventHandler(this.setupToolStripMenuItem_Click);
             // 
-            // effectsToolStripMenuItem1
+            // effectsToolStripMenuItem
             // 
-            this.effectsToolStripMenuItem1.Name = "effectsToolStripMenuItem1";
-            this.effectsToolStripMenuItem1.Size = new System.Drawing.Size(162, 22);
-            this.effectsToolStripMenuItem1.Text = "Effects";
-            this.effectsToolStripMenuItem1.Click += new System.EventHandler(this.effectsToolStripMenuItem1_Click);
+            this.effectsToolStripMenuItem.Name = "effectsToolStripMenuItem";
+            this.effectsToolStripMenuItem.Size = new System.Drawing.Size(162, 22);
+            this.effectsToolStripMenuItem.Text = "Effects";
+            this.effectsToolStripMenuItem.Click += new System.EventHandler(this.effectsToolStripMenuItem_Click);
             // 
             // sourceToolStripMenuItem
             // 

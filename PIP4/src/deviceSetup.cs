@@ -63,7 +63,7 @@ namespace PIP4
         /// Returns "OK" on success, otherwise the exception message; nothing is thrown to the
         /// caller.
         /// </summary>
-        public static string CreateXml(string filename, DeviceSetup xml)
+        public static string CreateXml(string filename, DeviceSetup setup)
         {
             try
             {
@@ -73,9 +73,8 @@ namespace PIP4
 
                 // Output goes to memory first, so the target file is only written once
                 // serialization has finished.
-                serializer.Serialize(textWriter, xml);
-                // ToArray reads the stream before the writer is flushed or closed, so text still
-                // buffered in the StreamWriter may be left out of the file.
+                serializer.Serialize(textWriter, setup);
+                // Serialize flushes the writer when it ends, so ToArray holds the whole text.
                 File.WriteAllBytes(filename, MemStr.ToArray());
                 textWriter.Close();
             }
@@ -86,7 +85,7 @@ namespace PIP4
             return "OK";
         }
 
-        public static string ReadXml(string filename, ref DeviceSetup device)
+        public static string ReadXml(string filename, ref DeviceSetup setup)
         {
             try
             {
@@ -94,9 +93,9 @@ namespace PIP4
                 // The file is closed whether or not Deserialize throws.
                 using (FileStream file = new FileStream(filename, FileMode.Open))
                 {
-                    // The device is replaced only when deserialization succeeds; on failure the
+                    // The setup is replaced only when deserialization succeeds; on failure the
                     // caller's object is left as it was.
-                    device = (DeviceSetup)reader.Deserialize(file);
+                    setup = (DeviceSetup)reader.Deserialize(file);
                 }
             }
             catch (Exception e)
