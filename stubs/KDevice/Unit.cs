@@ -1,6 +1,6 @@
 // Stand-in for an AV control unit, for running and testing the programs without one. It keeps
 // a unit's state and answers Protocol 3000 (or the protocol it is started for) from it, as
-// ../shared/PROTOCOL.md and the README describe. Not a rebuild of any unit's firmware.
+// the README describes. Not a rebuild of any unit's firmware.
 using System;
 using System.Collections.Generic;
 using System.IO;
