@@ -310,9 +310,9 @@ namespace kUpload
                         Application.DoEvents();
                         Thread.Sleep(2);
                         Console.WriteLine(readyTime - DateTime.Now);
-                        // Remove(9) keeps the first nine characters of the TimeSpan text, for
-                        // example "00:02:59." from "00:02:59.1234567".
-                        lb_progress.Text = ("ARM9 Factory - Please Wait ..." + (readyTime - DateTime.Now).ToString().Remove(9));
+                        // The format keeps nine characters of the TimeSpan text, for example
+                        // "00:02:59." from "00:02:59.1234567", and "00:02:29." from a whole second.
+                        lb_progress.Text = ("ARM9 Factory - Please Wait ..." + (readyTime - DateTime.Now).ToString(@"hh\:mm\:ss\."));
                     }
                     lb_progress.Text = "Progress";
                 }
